@@ -38,10 +38,6 @@ namespace Inventrack.helpers {
         /// fields.
         /// </summary>
         public async Task MakeAccessRequest(UserSignInfo user) {
-            AtlasConnectConfig atlasConnectConfig = new AtlasConnectConfig {
-                userCred = AtlasHeplerConstants.AccessRegistrar
-            };
-            AtlasHelper atlasHelper = new AtlasHelper(atlasConnectConfig);
             await mongoClient.GetDatabase(AtlasHeplerConstants.databaseName).GetCollection<AccessRequestModel>(AtlasHeplerConstants.AccessRequestCollection).InsertOneAsync(new AccessRequestModel() {
                 DateTime = DateTimeTools.GetCurrentDateTimeString(),
                 Product = $"Inventrack Installer V{UtilityTools.InstallerVersion}",
